@@ -212,14 +212,23 @@ public class DataController : MonoBehaviour {
         data.hasGottenEmail = hasGottenEmail;
 
         data.hasRated = hasRated;
+        data.hasAskedToRate = hasAskedToRate;
         data.lastTimeGotKey = lastTimeGotKey;
         data.identifier = identifier;
         data.hasSeenNew = hasSeenNew;
+
+        BinaryFormatter bf = new BinaryFormatter();
+        FileStream file = File.Create(Application.persistentDataPath + "/playerInfo.dat");
+        bf.Serialize(file, data);
+        file.Close();
+        MenuController.menu.SetTestText("Saved");
     }
 
     public void LoadButton()
     {
-        
+        MenuController.menu.SetTestText("Attempting To Load");
+        Load();
+        MenuController.menu.SetTestText("Loaded: " + unlockedLevels.Count + " levels, " + keyCount + " keys");
     }
 
     public void Load()
@@ -406,7 +415,7 @@ public class DataController : MonoBehaviour {
     }
 
     void Start () {
-
+        Load();
     }
 
     // Update is called once per frame

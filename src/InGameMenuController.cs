@@ -388,7 +388,7 @@ public class InGameMenuController : MonoBehaviour
 
     public void Test()
     {
-        string test = "Level 20 High Scores:1,SamplePlayer,321.234:2,ThisNameIs20Characta,232.234:1,SamplePlayer,1.234:1,SamplePlayer,1.234:1,SamplePlayer,1.234:1,SamplePlayer,1.234:";
+        string test = "Level 20 High Scores;1,SamplePlayer,321.234;2,ThisNameIs20Characta,232.234;1,SamplePlayer,1.234;1,SamplePlayer,1.234;1,SamplePlayer,1.234;1,SamplePlayer,1.234;";
         FormatAndDisplayLeaderboardText(test);
     }
 

@@ -13,6 +13,7 @@ public class MainMenuButtonFlasher : MonoBehaviour {
 
     void OnEnable()
     {
+        StartCoroutine(DoWaitAndEnable());
     }
 
 
