@@ -1,6 +1,7 @@
 // Plain stand-in for the Unity engine: the object model (Object, GameObject, Component, Behaviour,
 // MonoBehaviour), coroutines and the Inspector attributes. It keeps state and runs the scripts'
 // messages through Host; it is written from the scripts' use, not from Unity's code.
+// Used by tests alone: GetComponents.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -175,7 +176,12 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+            return GetComponents<T>().FirstOrDefault();
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
         }
 
         public static GameObject Find(string name)
@@ -222,6 +228,11 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return owner.GetComponent<T>();
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return owner.GetComponents<T>();
         }
     }
 
