@@ -160,6 +160,7 @@ public class RuleTests
         Assert.True(throwArea.GetComponent<Collider2D>().enabled);
         SteamController steam = GameObject.Find("Steam(Clone)").GetComponent<SteamController>();
         Assert.True(steam.doCountdown);
+        Play.Until(() => !steam.GetComponent<ParticleSystem>().isPlaying);
         Play.Until(() => steam == null);
     }
 

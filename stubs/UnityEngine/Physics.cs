@@ -228,7 +228,7 @@ namespace UnityEngine
                     }
                 }
             }
-            Tuple<Collider2D, Collider2D>[] before = touching.ToArray();
+            HashSet<Tuple<Collider2D, Collider2D>> before = touching;
             touching = now;
             foreach (Tuple<Collider2D, Collider2D> pair in now)
             {
@@ -316,7 +316,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public Vector3 normal;
-        public Vector3 point;
     }
 
     public static class Physics
@@ -360,7 +359,6 @@ namespace UnityEngine
                     nearest = enter;
                     hitInfo.collider = collider;
                     hitInfo.normal = normal;
-                    hitInfo.point = ray.origin + ray.direction * enter;
                 }
             }
             return hitInfo.collider != null;
