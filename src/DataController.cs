@@ -226,7 +226,6 @@ public class DataController : MonoBehaviour {
 
     public void LoadButton()
     {
-        MenuController.menu.SetTestText("Attempting To Load");
         Load();
         MenuController.menu.SetTestText("Loaded: " + unlockedLevels.Count + " levels, " + keyCount + " keys");
     }

@@ -12,6 +12,7 @@ public class RuleTests
     [Fact]
     public void AchievementsCompleteAtOrBelowTheirLimit()
     {
+        Host.Reset();
         foreach (string type in new[] { "WallHit", "TouchHit", "DeathHit", "ThrowerHit" })
         {
             Assert.Equal("true", Status(type, 1, 1));
