@@ -1,6 +1,6 @@
 // Plain stand-in for the ad service (Unity Ads): supported, initialized by Initialize; Show shows
 // nothing and reports Finished once initialized, Failed before.
-// Host-only members: shown (the placements shown) and Reset, for tests.
+// Host-only member, for tests: shown (the placements shown).
 using System;
 using System.Collections.Generic;
 

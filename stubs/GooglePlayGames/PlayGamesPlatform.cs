@@ -1,6 +1,6 @@
 // Plain stand-in for the Play Games plug-in (sign-in, achievements, leaderboards): one local player
 // who signs in, and best-time boards and achievements kept in memory. Nothing reaches a server.
-// Host-only members: SignOut, achievements (what was reported) and Reset, for tests.
+// Host-only members, for tests: SignOut, and achievements (what was reported).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,7 @@
 // Plain stand-in for the store (Unity IAP): it initializes at once with the products the builder
 // was given and answers every purchase unpaid (PaymentDeclined). Nothing here completes a purchase.
+// Product, ProductDefinition and PurchaseEventArgs have public constructors so that a test's own
+// ProcessPurchase call can stand for a paid purchase.
 using System;
 using System.Collections;
 using System.Collections.Generic;
