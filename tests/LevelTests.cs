@@ -220,6 +220,20 @@ public class LevelTests
     }
 
     [Fact]
+    public void TheBackKeyPausesALevelThenLeavesIt()
+    {
+        Play.Start();
+        Play.PlayLevel(1);
+        Play.Press(KeyCode.Escape);
+        Assert.Equal(0, Time.timeScale);
+        Play.Press(KeyCode.Escape);
+        Host.Frames(30);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, Time.timeScale);
+        Assert.True(Play.Menu.mainMenu.activeSelf);
+    }
+
+    [Fact]
     public void RotatingTheViewStopsAt120DegreesEitherWay()
     {
         Play.Start();
