@@ -349,8 +349,8 @@ namespace UnityEngine
                     if (near > enter)
                     {
                         enter = near;
-                        normal = Vector3.zero;
-                        normal = Set(normal, axis, direction > 0 ? -1 : 1);
+                        float facing = direction > 0 ? -1 : 1;
+                        normal = new Vector3(axis == 0 ? facing : 0, axis == 1 ? facing : 0, axis == 2 ? facing : 0);
                     }
                     exit = Math.Min(exit, Math.Max(t1, t2));
                 }
@@ -367,12 +367,6 @@ namespace UnityEngine
         static float Get(Vector3 v, int axis)
         {
             return axis == 0 ? v.x : axis == 1 ? v.y : v.z;
-        }
-
-        static Vector3 Set(Vector3 v, int axis, float value)
-        {
-            if (axis == 0) v.x = value; else if (axis == 1) v.y = value; else v.z = value;
-            return v;
         }
     }
 }
