@@ -44,7 +44,7 @@ public class LevelViewerController : MonoBehaviour
             cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, fieldOfViewOnPause, 0.5f);
             transform.rotation = Quaternion.Slerp(transform.rotation, originalRotation, 0.5f);
 
-            if (transform.position == viewOnPause && cam.fieldOfView == fieldOfViewOnPause && transform.rotation == originalRotation)
+            if (transform.position == viewOnPause && cam.fieldOfView == fieldOfViewOnPause && Quaternion.Angle(transform.rotation, originalRotation) == 0)
             {
                 doReturn = false;
             }

@@ -251,6 +251,13 @@ namespace UnityEngine
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         }
 
+        // Degrees between two rotations (0..180), whichever sign each is stored with; 0 when == holds.
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = Math.Min(Math.Abs(Dot(a, b)), 1);
+            return dot > 0.999999f ? 0 : (float)Math.Acos(dot) * 2 * Mathf.Rad2Deg;
+        }
+
         public static Quaternion Inverse(Quaternion q)
         {
             float n = Dot(q, q);
