@@ -72,6 +72,7 @@ public class RuleTests
         Play.Start();
         TailSelectorController tails = Play.Menu.tailSelector.GetComponent<TailSelectorController>();
         tails.PreviousPage();
+        Assert.Equal(80, ((Color32)tails.leftArrow.GetComponent<Image>().color).a);
         for (int page = 0; page < 8; page++)
         {
             tails.NextPage();
@@ -87,6 +88,7 @@ public class RuleTests
         Host.Frame();
         LevelMenuController levels = Play.Menu.levelMenu.GetComponent<LevelMenuController>();
         levels.PreviousPage();
+        Assert.Equal(80, ((Color32)levels.leftArrow.GetComponent<Image>().color).a);
         levels.NextPage();
         levels.NextPage();
         Host.Frames(60);

@@ -14,15 +14,19 @@ public class TutorialTests
         Assert.False(Play.Find<HelpPanelController>("HelpCanvas").PanelIsOpen());
         TutorialController tutorial = Play.Find<TutorialController>("TutorialController");
         GameController game = Play.Game;
-        Selector selector = game.player.GetComponent<Selector>();
-        Play.Until(() => selector.lc.connected);
-        Assert.False(selector.allowPlayerControl);
-        Assert.Equal(Vector3.zero, selector.jc.transform.position);
-        Play.Until(() => selector.jc.nextPosition == 3 * Vector2.right);
-        Play.Until(() => selector.jc.nextPosition == 2 * Vector2.left);
-        Play.Until(() => !selector.lc.connected);
-        Play.Until(() => tutorial.tutorialCanvas.activeSelf);
-        Play.Until(() => selector.lc.connected);
+        for (int loop = 1; loop <= 2; loop++)
+        {
+            // Between loops the fallen ball is put back at the start as a new player.
+            Play.Until(() => game.player.GetComponent<LineController>().connected);
+            Selector selector = game.player.GetComponent<Selector>();
+            Assert.False(selector.allowPlayerControl);
+            Assert.Equal(Vector3.zero, selector.jc.transform.position);
+            Play.Until(() => selector.jc.nextPosition == 3 * Vector2.right);
+            Play.Until(() => selector.jc.nextPosition == 2 * Vector2.left);
+            Assert.True(selector.lc.connected);
+            Play.Until(() => !selector.lc.connected);
+            Play.Until(() => tutorial.tutorialCanvas.activeSelf);
+        }
 
         tutorial.LetMeTry();
         Host.Frame();
