@@ -46,8 +46,9 @@ public class PieceMover : MonoBehaviour
         {
             transform.position = Vector3.MoveTowards(transform.position, pointB, speed * Time.deltaTime);
         }
-        // Within about 0.32 units of either end (squared distance 0.1), the target switches.
-        if ((pointA - transform.position).sqrMagnitude < 0.1f || (pointB - transform.position).sqrMagnitude < 0.1f)
+        // Within about 0.32 units of the end it heads to (squared distance 0.1), the target
+        // switches.
+        if ((goToPointA && (pointA - transform.position).sqrMagnitude < 0.1f) || (goToPointB && (pointB - transform.position).sqrMagnitude < 0.1f))
         {
             goToPointA = !goToPointA;
             goToPointB = !goToPointB;

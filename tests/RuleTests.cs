@@ -270,6 +270,10 @@ public class RuleTests
         mover.distFromStart = 1;
         mover.speed = 1;
         Play.Until(() => mover.transform.position.x > 0.6f);
+        // One long frame carries the piece well inside the switch radius.
+        Time.timeScale = 10;
+        Host.Frame();
+        Time.timeScale = 1;
         Host.Frames(30);
         Assert.True(mover.transform.position.x < 0.6f);
         Play.Until(() => mover.transform.position.x < -0.6f);
