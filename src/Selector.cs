@@ -79,13 +79,14 @@ public class Selector : MonoBehaviour {
 
     /// <summary>
     /// Simulates touch phases from mouse input: the first call begins, the second moves, and
-    /// mouseUp ends; after an end the flags stay set until something clears them.
+    /// mouseUp ends; the next call after an end begins again.
     /// </summary>
     public void HandleMouse(bool mouseUp = false)
     {
-        if (!mousePhaseBegan && !mousePhaseMoved && !mousePhaseEnded)
+        if (!mousePhaseBegan && !mousePhaseMoved)
         {
             mousePhaseBegan = true;
+            mousePhaseEnded = false;
         }
         else if (mousePhaseBegan && !mousePhaseMoved && !mousePhaseEnded)
         {

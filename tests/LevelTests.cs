@@ -38,6 +38,13 @@ public class LevelTests
         Assert.False(selector.lc.connected);
         Assert.Null(GameObject.FindGameObjectWithTag("Joint"));
         Assert.True(body.velocity.sqrMagnitude > 0);
+
+        // The mouse: a release, then a press throws again.
+        Input.mousePosition = Camera.main.WorldToScreenPoint(throwArea + new Vector3(-4, 1.5f, 0));
+        selector.HandleMouse(true);
+        selector.HandleMouse();
+        Host.Frame();
+        Assert.True(selector.lc.connected);
     }
 
     [Fact]
