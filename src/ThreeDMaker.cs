@@ -8,6 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class ThreeDMaker : MonoBehaviour {
 	private List<Transform> transformsWithSprites;
+	private GameObject tracedLevel;
 
 	public bool make3D;
 	public bool makeQuads;
@@ -25,13 +26,17 @@ public class ThreeDMaker : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only one object tagged "Level" is copied. The suffix added to its name is the only thing the
-	/// later passes use to pick out the copy.
+	/// Only one object tagged "Level" is copied: the one found on the first pass, which later
+	/// passes switch off. The suffix added to its name is the only thing the later passes use to
+	/// pick out the copy.
 	/// </summary>
 	public GameObject DuplicateLevel(string suffix){
-		GameObject tracedLevel = GameObject.FindGameObjectWithTag("Level");
+		if(tracedLevel == null){
+			tracedLevel = GameObject.FindGameObjectWithTag("Level");
+		}
 		GameObject duplicatedLevel = Instantiate(tracedLevel) as GameObject;
 		duplicatedLevel.name = tracedLevel.name + suffix;
+		duplicatedLevel.SetActive(true);
 		return duplicatedLevel;
 	}
 

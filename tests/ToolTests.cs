@@ -133,6 +133,11 @@ public class ToolTests
         Assert.NotNull(quads.Find("Start/Cube(Clone)"));
         Assert.Equal(-0.2f, quads.Find("Destroyer/Quad(Clone)").GetComponent<TextureAnimation>().xSpeed);
         Assert.Equal(1, quads.Find("Wall/Quad(Clone)").localPosition.z);
+
+        // A second pass in the same frame works on a fresh copy of the level.
+        maker.make3D = maker.makeLevel = true;
+        Host.Frame();
+        Assert.Equal(1, GameObject.Find("LevelCombined").transform.Find("Wall").childCount);
     }
 
     [Fact]
