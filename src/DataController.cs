@@ -240,7 +240,15 @@ public class DataController : MonoBehaviour {
             // A file naming any other type makes Deserialize throw out of Load.
             bf.Binder = new PlayerDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/playerInfo.dat", FileMode.Open);
-            PlayerData data = (PlayerData)bf.Deserialize(file);
+            PlayerData data;
+            try
+            {
+                data = (PlayerData)bf.Deserialize(file);
+            }
+            finally
+            {
+                file.Close();
+            }
             // Saved lists replace the defaults only when they are non-empty, so level 1 and tail 1
             // from Awake survive an empty save.
             if (data.unlockedLevels != null)
@@ -297,10 +305,9 @@ public class DataController : MonoBehaviour {
             hasRated = data.hasRated;
             lastTimeGotKey = data.lastTimeGotKey;
             hasSeenNew = data.hasSeenNew;
-            file.Close();
             if (everyThingIsFine) {
                 Debug.Log("Data already existed but had to generate new identifier.");
-                // Runs after Close because Save reopens the same file.
+                // Runs after the file is closed because Save reopens it.
                 Save();
             }
         }
@@ -404,11 +411,18 @@ public class DataController : MonoBehaviour {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new PlayerDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/playerInfo.dat", FileMode.Open);
-            PlayerData data = (PlayerData)bf.Deserialize(file);
+            PlayerData data;
+            try
+            {
+                data = (PlayerData)bf.Deserialize(file);
+            }
+            finally
+            {
+                file.Close();
+            }
             tutorialComplete = data.tutorialComplete;
 
             this.tutorialComplete = data.tutorialComplete;
-            file.Close();
         }
         return tutorialComplete;
     }
