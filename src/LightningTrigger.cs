@@ -18,7 +18,7 @@ public class LightningTrigger : MonoBehaviour {
 			// Half a unit from the object toward the zone point, e.g. object (0,0), zone point
 			// (3,4) gives (0.3,0.4).
 			Vector3 closestPoint2 = other.transform.position + (closestPoint-other.transform.position).normalized*.5f; 
-			ttc.SetPositions (closestPoint,closestPoint2);
+			ttc.SetPositions (closestPoint2,closestPoint);
 			ttc.lightning.SetActive (true);
 		}
 

@@ -186,7 +186,7 @@ public class ToolTests
         Assert.True(attractor.lightning.activeSelf);
         Assert.Equal(new Vector3(3, 3.5f, 0), attractor.start.transform.position);
         Host.Frame();
-        Assert.Equal(new Vector3(3, 3.7f, 0), attractor.end.transform.position);
+        Assert.Equal(new Vector3(3, 3.7f, 0), attractor.start.transform.position);
         attractor.transform.position = new Vector3(10, 0, 0);
         Host.Frame();
         Assert.False(attractor.lightning.activeSelf);
