@@ -345,7 +345,7 @@ public class MenuController : MonoBehaviour
         DateTime nextAvailableKey = lastTimeGotKey.AddHours(1);
         TimeSpan ts = nextAvailableKey - DateTime.Now;
 
-        if (ts.Minutes <= 0)
+        if (ts.Ticks <= 0)
         {
             if (Advertisement.isSupported && Advertisement.isInitialized)
             {
