@@ -187,6 +187,7 @@ public class ScaleChanger : MonoBehaviour {
         {
             _grow = false;
             _shrink = true;
+            currentScale = startScale;
             transform.localScale = startScale;
         }
     }
